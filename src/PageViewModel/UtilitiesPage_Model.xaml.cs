@@ -131,11 +131,9 @@ namespace A_SSDTOOL.PageViewModel
                     //Host_Sectors_Written(NVMe)
                     if (int.Parse(id) == 0x09)
                     {
-                        // Only the low 6 bytes of the raw value are used. Convert.ToUInt16 throws
-                        // OverflowException above 65535, which is not caught here and escapes
-                        // Page_Loaded.
+                        // Only the low 6 bytes of the raw value are used.
                         double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
-                        diskInfo.NandWritesCount = Convert.ToUInt16(val);
+                        diskInfo.NandWritesCount = Convert.ToUInt64(val);
                     }
 
 
@@ -143,7 +141,7 @@ namespace A_SSDTOOL.PageViewModel
                     if (int.Parse(id) == 0x0B)
                     {
                         double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
-                        diskInfo.PowerOnCount = Convert.ToUInt16(val);
+                        diskInfo.PowerOnCount = Convert.ToUInt32(val);
                     }
 
 
@@ -151,7 +149,7 @@ namespace A_SSDTOOL.PageViewModel
                     if (int.Parse(id) == 0x0C)
                     {
                         double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
-                        diskInfo.PowerOnHours = Convert.ToUInt16(val);
+                        diskInfo.PowerOnHours = Convert.ToUInt32(val);
                     }
 
 
@@ -163,21 +161,21 @@ namespace A_SSDTOOL.PageViewModel
                     if (int.Parse(id) == 0x09)
                     {
                         double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
-                        diskInfo.PowerOnHours = Convert.ToUInt16(val);
+                        diskInfo.PowerOnHours = Convert.ToUInt32(val);
                     }
 
                     //Power on_Count(ATA/USB)
                     if (int.Parse(id) == 0x0C)
                     {
                         double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
-                        diskInfo.PowerOnCount = Convert.ToUInt16(val);
+                        diskInfo.PowerOnCount = Convert.ToUInt32(val);
                     }
 
                     //Host_Writes(ATA/USB)
                     if (int.Parse(id) == 0xF1)
                     {
                         double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
-                        diskInfo.NandWritesCount = Convert.ToUInt16(val);
+                        diskInfo.NandWritesCount = Convert.ToUInt64(val);
                     }
                 }
             }
@@ -437,7 +435,7 @@ namespace A_SSDTOOL.PageViewModel
             // An empty drive serial falls back to the WMI serial for the report. A null
             // serialNumber would throw here.
             serialNumber = diskInfo.serialNumber.Equals("") ? diskInfo.SerialNumberWmi : diskInfo.serialNumber;
-            diskSize = diskInfo.DiskSizeWmi;
+            diskSize = diskInfo.DiskSizeWmi.ToString();
 
 
             model_type = diskInfo.ModelType;

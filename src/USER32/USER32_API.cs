@@ -28,4 +28,11 @@ namespace A_SSDTOOL.USER32
             SetForegroundWindow(hwnd);
         }
     }
+
+    /// <summary>ShowWindow commands.</summary>
+    public enum SW
+    {
+        SW_HIDE = 0,
+        SW_SHOWNORMAL = 1
+    }
 }

@@ -1,0 +1,10 @@
+using System;
+using System.Windows;
+
+namespace A_SSDTOOL.PageViewModel.Show_Dialog
+{
+    public partial class About : Window
+    {
+        public About() { throw new NotImplementedException(); }
+    }
+}
