@@ -299,6 +299,7 @@ namespace A_SSDTOOL.Protocol
                             // Reset per disk, so a VID found for an earlier disk is not carried
                             // over.
                             usbVenderId = 0;
+                            if (deviceInfo.deviceType.Equals("USB")) getUSBControllerDevice(PNPDeviceID);
                             deviceInfo.venderId = (VENDOR_ID)usbVenderId;
                             interfaceType = (deviceInfo.deviceType.Equals("ATA") ? INTERFACE_TYPE.INTERFACE_TYPE_ATA : deviceInfo.deviceType.Equals("NVMe") ? INTERFACE_TYPE.INTERFACE_TYPE_NVME : deviceInfo.deviceType.Equals("USB") ? INTERFACE_TYPE.INTERFACE_TYPE_USB : deviceInfo.deviceType.Equals("SCSI") ? INTERFACE_TYPE.INTERFACE_TYPE_SCSI : INTERFACE_TYPE.INTERFACE_TYPE_UNKNOWN);
                             // May set flagNVMe for USB bridges and plain NVMe disks, based on
@@ -1283,6 +1284,21 @@ namespace A_SSDTOOL.Protocol
         }
 
         /// <summary>
+        /// NvmeSmartProcess followed by the five attributes that the maker's own drives fill in
+        /// the same log: the composite temperature times (offsets 192-199) and sensors 1 to 3.
+        /// </summary>
+        public List<SmartAttribute> NvmeSmartProcessIA(Byte[] smart)
+        {
+            List<SmartAttribute> list = NvmeSmartProcess(smart);
+            list.Add(SeperateWarningCompFrom(smart));
+            list.Add(SeperateCriticalCompFrom(smart));
+            list.Add(SeperateTempSensor1From(smart));
+            list.Add(SeperateTempSensor2From(smart));
+            list.Add(SeperateTempSensor3From(smart));
+            return list;
+        }
+
+        /// <summary>
         /// Same database naming as in GetSmartInfo, but it matches only modelName, not the mapped
         /// name. It returns the list it updated in place.
         /// </summary>
@@ -1586,7 +1602,8 @@ namespace A_SSDTOOL.Protocol
         }
 
         /// <summary>
-        /// Not part of NvmeSmartProcess. It reads the 4-byte counter at offset 192.
+        /// Not part of NvmeSmartProcess; NvmeSmartProcessIA adds it. It reads the 4-byte counter at
+        /// offset 192.
         /// </summary>
         private SmartAttribute SeperateWarningCompFrom(Byte[] data)
         {
@@ -1625,7 +1642,8 @@ namespace A_SSDTOOL.Protocol
         }
 
         /// <summary>
-        /// Not part of NvmeSmartProcess. Sensors 1 to 3 are 2-byte values from offset 200.
+        /// Not part of NvmeSmartProcess; NvmeSmartProcessIA adds it. Sensors 1 to 3 are 2-byte
+        /// values from offset 200.
         /// </summary>
         private SmartAttribute SeperateTempSensor1From(Byte[] data)
         {
