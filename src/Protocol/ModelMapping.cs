@@ -11,7 +11,7 @@ namespace A_SSDTOOL.Protocol
     {
         public static string GetMapping(string modelName)
         {
-            string path = AppDomain.CurrentDomain.BaseDirectory + "ModelMapping.txt";
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ModelMapping.txt");
             if (String.IsNullOrEmpty(modelName) || !File.Exists(path)) return "";
 
             foreach (string line in File.ReadAllLines(path))
