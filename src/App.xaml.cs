@@ -33,18 +33,16 @@ namespace A_SSDTOOL
 
             bool createdNew;
             // The named mutex is shared by every copy in the session. Only the first copy creates
-            // it, and the others shut down at once.
+            // it; the others show the first copy's window again and shut down.
             _mutex = new Mutex(true, _mutexName, out createdNew);
 
             if (!createdNew)
             {
                 _mutex.Close();
                 _mutex = null;
-                Application.Current.Shutdown();
-                return;
             }
 
-            if (RunningInstance() == null)
+            if (createdNew && RunningInstance() == null)
             {
                 // Reading the property runs its getter before the main window opens; the value is
                 // discarded.
@@ -74,7 +72,7 @@ namespace A_SSDTOOL
                     USER32_API.USER32_ShowWindow(myPhyHandle, (int)SW.SW_SHOWNORMAL);
                     USER32_API.USER32_SetForegroundWindow(myPhyHandle);
                 }
-                this.MainWindow.Close();
+                Application.Current.Shutdown();
             }
         }
 
