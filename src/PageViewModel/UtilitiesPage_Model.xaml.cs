@@ -131,8 +131,9 @@ namespace A_SSDTOOL.PageViewModel
                     //Host_Sectors_Written(NVMe)
                     if (int.Parse(id) == 0x09)
                     {
-                        // Only the low 6 bytes of the raw value are used.
-                        double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
+                        // GetBytesValue returns an int: it is read as unsigned, so counters from
+                        // 2^31 on do not turn negative and overflow the conversion.
+                        double val = (uint)ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
                         diskInfo.NandWritesCount = Convert.ToUInt64(val);
                     }
 
@@ -140,7 +141,7 @@ namespace A_SSDTOOL.PageViewModel
                     //Power on_Count(NVMe)
                     if (int.Parse(id) == 0x0B)
                     {
-                        double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
+                        double val = (uint)ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
                         diskInfo.PowerOnCount = Convert.ToUInt32(val);
                     }
 
@@ -148,7 +149,7 @@ namespace A_SSDTOOL.PageViewModel
                     //Power on_Time(NVMe)
                     if (int.Parse(id) == 0x0C)
                     {
-                        double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
+                        double val = (uint)ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
                         diskInfo.PowerOnHours = Convert.ToUInt32(val);
                     }
 
@@ -160,21 +161,21 @@ namespace A_SSDTOOL.PageViewModel
                     //Power on_Hours(ATA/USB)
                     if (int.Parse(id) == 0x09)
                     {
-                        double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
+                        double val = (uint)ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
                         diskInfo.PowerOnHours = Convert.ToUInt32(val);
                     }
 
                     //Power on_Count(ATA/USB)
                     if (int.Parse(id) == 0x0C)
                     {
-                        double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
+                        double val = (uint)ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
                         diskInfo.PowerOnCount = Convert.ToUInt32(val);
                     }
 
                     //Host_Writes(ATA/USB)
                     if (int.Parse(id) == 0xF1)
                     {
-                        double val = ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
+                        double val = (uint)ReFormat.GetBytesValue(item.RawValue, 0, 6, false);
                         diskInfo.NandWritesCount = Convert.ToUInt64(val);
                     }
                 }
