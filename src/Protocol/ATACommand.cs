@@ -28,7 +28,7 @@ namespace A_SSDTOOL.Protocol
         public bool DoIdentifyDevice(ref DiskInformation info)
         {
             byte[] data = new byte[512];
-            if (!PassThrough(DeviceIO.PhysicalDrivePath(info.PhyDriveIndex), TaskFile(0, 0xA0, ATA_IDENTIFY_DEVICE), data, true, 10))
+            if (!PassThrough(DeviceIO.PhysicalDrivePath(info.PhyDriveIndex), TaskFile(0, 1, 0xA0, ATA_IDENTIFY_DEVICE), data, true, 10))
                 return false;
             ParseIdentify(data, info);
             return true;
@@ -55,10 +55,11 @@ namespace A_SSDTOOL.Protocol
         /// <summary>
         /// The eight ATA registers in IDEREGS order: features, sector count, LBA low, mid, high,
         /// device/head, command, reserved; target is the device/head register (0xA0 or 0xB0).
+        /// sectorCount is 1 for a one-sector transfer: SAT takes the transfer length from it.
         /// </summary>
-        public static byte[] TaskFile(byte features, byte target, byte command)
+        public static byte[] TaskFile(byte features, byte sectorCount, byte target, byte command)
         {
-            return new byte[] { features, 0, 0, 0, 0, target, command, 0 };
+            return new byte[] { features, sectorCount, 0, 0, 0, target, command, 0 };
         }
 
         /// <summary>SMART READ DATA / READ THRESHOLDS: the SMART command with its signature in LBA mid and high.</summary>

@@ -13,6 +13,13 @@ namespace A_SSDTOOL.Protocol
     {
         public const int NVME_IDENTIFY_CNS_CONTROLLER = 1;
         public const int NVME_LOG_PAGE_HEALTH_INFO = 2;
+        public const byte NVME_ADMIN_GET_LOG_PAGE = 0x02;
+        public const byte NVME_ADMIN_IDENTIFY = 0x06;
+        /// <summary>
+        /// Get Log Page CDW10 for the SMART / Health log: log ID 2 in bits 7:0 and the 0's based
+        /// dword count (512 / 4 - 1) in bits 31:16.
+        /// </summary>
+        public const uint NVME_HEALTH_LOG_CDW10 = NVME_LOG_PAGE_HEALTH_INFO | ((512 / 4 - 1) << 16);
 
         private const int StorageAdapterProtocolSpecificProperty = 49;
         private const int StorageDeviceProtocolSpecificProperty = 50;

@@ -45,8 +45,6 @@ namespace A_SSDTOOL.Protocol
         // NVME_PASS_THROUGH_PARAMETERS at 32 (command 64 bytes, IsIOCommandSet padded to 4,
         // completion 16 bytes at 100, DataBufferOffset 116, DataBufferLength 120, 10 reserved).
         private const int RST_DATA_OFFSET = 164;
-        private const byte NVME_ADMIN_GET_LOG_PAGE = 0x02;
-        private const byte NVME_ADMIN_IDENTIFY = 0x06;
 
         /// <summary>
         /// Lists the SATA disks on the volume's controller through CSMI and reads each one's
@@ -72,7 +70,7 @@ namespace A_SSDTOOL.Protocol
                     if ((phyInfo[entity + 39] & CSMI_SAS_PROTOCOL_SATA) == 0) continue;
 
                     byte[] sector = new byte[512];
-                    if (!CsmiAtaCommand(port, phyInfo, entity, ATACommand.TaskFile(0, 0xA0, ATACommand.ATA_IDENTIFY_DEVICE), sector))
+                    if (!CsmiAtaCommand(port, phyInfo, entity, ATACommand.TaskFile(0, 1, 0xA0, ATACommand.ATA_IDENTIFY_DEVICE), sector))
                         continue;
                     var disk = new DiskInformation();
                     disk.PhyDriveIndex = info.PhyDriveIndex;
@@ -99,7 +97,7 @@ namespace A_SSDTOOL.Protocol
 
         public bool DoIdentifyDeviceNVMeIntelRst(int physicalDriveIndex)
         {
-            byte[] data = IntelRstNvmeAdmin(physicalDriveIndex, NVME_ADMIN_IDENTIFY, 0, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, 4096);
+            byte[] data = IntelRstNvmeAdmin(physicalDriveIndex, NvmeCommand.NVME_ADMIN_IDENTIFY, 0, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, 4096);
             if (data == null) return false;
             NvmeCommand.ParseIdentify(data, info);
             return true;
@@ -107,9 +105,7 @@ namespace A_SSDTOOL.Protocol
 
         public bool GetSmartAttributeNVMeIntelRst(int physicalDriveIndex, string tag)
         {
-            // CDW10: log page ID in bits 0-7, number of dwords less one in bits 16-27.
-            uint cdw10 = (uint)(NvmeCommand.NVME_LOG_PAGE_HEALTH_INFO | (512 / 4 - 1) << 16);
-            byte[] log = IntelRstNvmeAdmin(physicalDriveIndex, NVME_ADMIN_GET_LOG_PAGE, 0xFFFFFFFF, cdw10, 512);
+            byte[] log = IntelRstNvmeAdmin(physicalDriveIndex, NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, 0xFFFFFFFF, NvmeCommand.NVME_HEALTH_LOG_CDW10, 512);
             if (log == null) return false;
             info.smartInfos = NvmeSmartAttributes(log, tag);
             return true;
@@ -126,9 +122,7 @@ namespace A_SSDTOOL.Protocol
 
         public bool DoIdentifyDevicePd(int physicalDriveIndex, int target, ref DiskInformation info)
         {
-            // IDEREGS for IDENTIFY DEVICE: one sector, target in the device/head register.
-            byte[] regs = { 0, 1, 1, 0, 0, (byte)target, ATACommand.ATA_IDENTIFY_DEVICE, 0 };
-            byte[] sector = SmartRcvDriveData(physicalDriveIndex, regs);
+            byte[] sector = SmartRcvDriveData(physicalDriveIndex, ATACommand.TaskFile(0, 1, (byte)target, ATACommand.ATA_IDENTIFY_DEVICE));
             if (sector == null) return false;
             ATACommand.ParseIdentify(sector, info);
             return true;

@@ -25,15 +25,8 @@ namespace A_SSDTOOL.Protocol
         private const byte SCSI_IOCTL_DATA_IN = 1;
         private const byte SCSI_IOCTL_DATA_UNSPECIFIED = 2;
 
-        private const byte NVME_ADMIN_GET_LOG_PAGE = 0x02;
-        private const byte NVME_ADMIN_IDENTIFY = 0x06;
         private const int NVME_IDENTIFY_SIZE = 4096;
         private const int NVME_HEALTH_LOG_SIZE = 512;
-        /// <summary>
-        /// Get Log Page CDW10 for the SMART / Health log: log ID 2 in bits 7:0 and the 0's based
-        /// dword count (512 / 4 - 1) in bits 31:16.
-        /// </summary>
-        private const uint NVME_HEALTH_LOG_CDW10 = NvmeCommand.NVME_LOG_PAGE_HEALTH_INFO | ((NVME_HEALTH_LOG_SIZE / 4 - 1) << 16);
         private const uint NVME_NSID_ALL = 0xFFFFFFFF;
 
         private const byte JMICRON_NVME_SET_PAYLOAD = 0;
@@ -43,7 +36,7 @@ namespace A_SSDTOOL.Protocol
         public bool DoIdentifyDeviceSat(int target, COMMAND_TYPE type, ref DiskInformation info)
         {
             byte[] data = new byte[512];
-            if (!AtaThroughBridge(info.PhyDriveIndex, type, TaskFile(ATACommand.ATA_IDENTIFY_DEVICE, (byte)target, 1), data, true, COMMAND_TIMEOUT)
+            if (!AtaThroughBridge(info.PhyDriveIndex, type, ATACommand.TaskFile(0, 1, (byte)target, ATACommand.ATA_IDENTIFY_DEVICE), data, true, COMMAND_TIMEOUT)
                 || IsAllZero(data))
                 return false;
             ATACommand.ParseIdentify(data, info);
@@ -74,21 +67,21 @@ namespace A_SSDTOOL.Protocol
         public bool DoIdentifyDeviceNVMeRealtek(ref DiskInformation info)
         {
             byte[] data = new byte[NVME_IDENTIFY_SIZE];
-            return ScsiPassThrough(info.PhyDriveIndex, RealtekNvmeCdb(NVME_ADMIN_IDENTIFY, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, data.Length), data, true, COMMAND_TIMEOUT)
+            return ScsiPassThrough(info.PhyDriveIndex, RealtekNvmeCdb(NvmeCommand.NVME_ADMIN_IDENTIFY, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, data.Length), data, true, COMMAND_TIMEOUT)
                 && FillNvmeIdentify(data, info);
         }
 
         public bool DoIdentifyDeviceNVMeASMedia(ref DiskInformation info)
         {
             byte[] data = new byte[NVME_IDENTIFY_SIZE];
-            return ScsiPassThrough(info.PhyDriveIndex, ASMediaNvmeCdb(NVME_ADMIN_IDENTIFY, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER), data, true, COMMAND_TIMEOUT)
+            return ScsiPassThrough(info.PhyDriveIndex, ASMediaNvmeCdb(NvmeCommand.NVME_ADMIN_IDENTIFY, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER), data, true, COMMAND_TIMEOUT)
                 && FillNvmeIdentify(data, info);
         }
 
         public bool DoIdentifyDeviceNVMeJMicron(ref DiskInformation info)
         {
             byte[] data = new byte[NVME_IDENTIFY_SIZE];
-            return JMicronNvmeRead(info.PhyDriveIndex, NVME_ADMIN_IDENTIFY, 0, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, data)
+            return JMicronNvmeRead(info.PhyDriveIndex, NvmeCommand.NVME_ADMIN_IDENTIFY, 0, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, data)
                 && FillNvmeIdentify(data, info);
         }
 
@@ -101,21 +94,21 @@ namespace A_SSDTOOL.Protocol
         public bool GetSmartAttributeNVMeRealtek(ref DiskInformation info)
         {
             byte[] log = new byte[NVME_HEALTH_LOG_SIZE];
-            return ScsiPassThrough(info.PhyDriveIndex, RealtekNvmeCdb(NVME_ADMIN_GET_LOG_PAGE, NVME_HEALTH_LOG_CDW10, log.Length), log, true, COMMAND_TIMEOUT)
+            return ScsiPassThrough(info.PhyDriveIndex, RealtekNvmeCdb(NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, NvmeCommand.NVME_HEALTH_LOG_CDW10, log.Length), log, true, COMMAND_TIMEOUT)
                 && FillNvmeSmart(log, info);
         }
 
         public bool GetSmartAttributeNVMeASMedia(ref DiskInformation info)
         {
             byte[] log = new byte[NVME_HEALTH_LOG_SIZE];
-            return ScsiPassThrough(info.PhyDriveIndex, ASMediaNvmeCdb(NVME_ADMIN_GET_LOG_PAGE, NVME_HEALTH_LOG_CDW10), log, true, COMMAND_TIMEOUT)
+            return ScsiPassThrough(info.PhyDriveIndex, ASMediaNvmeCdb(NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, NvmeCommand.NVME_HEALTH_LOG_CDW10), log, true, COMMAND_TIMEOUT)
                 && FillNvmeSmart(log, info);
         }
 
         public bool GetSmartAttributeNVMeJMicron(ref DiskInformation info)
         {
             byte[] log = new byte[NVME_HEALTH_LOG_SIZE];
-            return JMicronNvmeRead(info.PhyDriveIndex, NVME_ADMIN_GET_LOG_PAGE, NVME_NSID_ALL, NVME_HEALTH_LOG_CDW10, log)
+            return JMicronNvmeRead(info.PhyDriveIndex, NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, NVME_NSID_ALL, NvmeCommand.NVME_HEALTH_LOG_CDW10, log)
                 && FillNvmeSmart(log, info);
         }
 
@@ -153,19 +146,10 @@ namespace A_SSDTOOL.Protocol
         /// <summary>Security commands go to the device/head 0xA0 disk.</summary>
         private static bool SendSecurityCommand(DiskInformation info, byte command, byte[] data, uint timeOut)
         {
-            byte[] taskFile = TaskFile(command, 0xA0, (byte)(data == null ? 0 : 1));
+            byte[] taskFile = ATACommand.TaskFile(0, (byte)(data == null ? 0 : 1), 0xA0, command);
             if (info.deviceType.Equals("ATA"))
                 return ATACommand.PassThrough(DeviceIO.PhysicalDrivePath(info.PhyDriveIndex), taskFile, data, false, timeOut);
             return AtaThroughBridge(info.PhyDriveIndex, info.commandType, taskFile, data, false, timeOut);
-        }
-
-        /// <summary>
-        /// IDEREGS for a command without features: sectorCount is 1 for a one-sector transfer,
-        /// which SAT needs as it takes the transfer length from the sector count.
-        /// </summary>
-        private static byte[] TaskFile(byte command, byte target, byte sectorCount)
-        {
-            return new byte[] { 0, sectorCount, 0, 0, 0, target, command, 0 };
         }
 
         /// <summary>
