@@ -94,7 +94,7 @@ namespace A_SSDTOOL.Monitor
             foreach (var disk in diskInfos)
             {
                 // Rows are matched on model and serial together. With duplicate rows only the
-                // first one counts, and a disk without a row never alerts.
+                // first one counts. A disk without a row, or whose row has IsAlert false, never alerts.
                 AlertInfo alertMonitorDB = AlertList.Find((temp) =>
                 {
                     return (temp.Disk_Model == disk.modelName && temp.Disk_SN == disk.serialNumber);
@@ -110,7 +110,7 @@ namespace A_SSDTOOL.Monitor
                 // Converts bytes to decimal gigabytes, e.g. 250,000,000,000 becomes 250.
                 current_Capacity = (disk.TotalFreeCapacityWmi / 1000 / 1000 / 1000);
 
-                if (alertMonitorDB != null)
+                if (alertMonitorDB != null && alertMonitorDB.IsAlert)
                 {
                     // Fires when the temperature is above TemperatureUnder or below
                     // TemperatureAbove. The else-if chain sends at most one mail per disk per
