@@ -15,11 +15,14 @@ namespace A_SSDTOOL.Protocol
         public const int NVME_LOG_PAGE_HEALTH_INFO = 2;
         public const byte NVME_ADMIN_GET_LOG_PAGE = 0x02;
         public const byte NVME_ADMIN_IDENTIFY = 0x06;
+        public const int NVME_IDENTIFY_SIZE = 4096;
+        public const int NVME_HEALTH_LOG_SIZE = 512;
+        public const uint NVME_NSID_ALL = 0xFFFFFFFF;
         /// <summary>
         /// Get Log Page CDW10 for the SMART / Health log: log ID 2 in bits 7:0 and the 0's based
-        /// dword count (512 / 4 - 1) in bits 31:16.
+        /// dword count (NVME_HEALTH_LOG_SIZE / 4 - 1) in bits 31:16.
         /// </summary>
-        public const uint NVME_HEALTH_LOG_CDW10 = NVME_LOG_PAGE_HEALTH_INFO | ((512 / 4 - 1) << 16);
+        public const uint NVME_HEALTH_LOG_CDW10 = NVME_LOG_PAGE_HEALTH_INFO | ((NVME_HEALTH_LOG_SIZE / 4 - 1) << 16);
 
         private const int StorageAdapterProtocolSpecificProperty = 49;
         private const int StorageDeviceProtocolSpecificProperty = 50;
@@ -38,7 +41,7 @@ namespace A_SSDTOOL.Protocol
         public bool getSmartData(ref DiskInformation info)
         {
             byte[] data = QueryProtocolData(DeviceIO.PhysicalDrivePath(info.PhyDriveIndex), StorageDeviceProtocolSpecificProperty,
-                NVMeDataTypeLogPage, NVME_LOG_PAGE_HEALTH_INFO, 512);
+                NVMeDataTypeLogPage, NVME_LOG_PAGE_HEALTH_INFO, NVME_HEALTH_LOG_SIZE);
             if (data == null) return false;
             info.smartInfos = new DtaOS().NvmeSmartProcess(data);
             return true;
@@ -47,7 +50,7 @@ namespace A_SSDTOOL.Protocol
         /// <summary>The Identify Controller data through the storage query, or null.</summary>
         public static byte[] IdentifyController(string devicePath)
         {
-            return QueryProtocolData(devicePath, StorageAdapterProtocolSpecificProperty, NVMeDataTypeIdentify, NVME_IDENTIFY_CNS_CONTROLLER, 4096);
+            return QueryProtocolData(devicePath, StorageAdapterProtocolSpecificProperty, NVMeDataTypeIdentify, NVME_IDENTIFY_CNS_CONTROLLER, NVME_IDENTIFY_SIZE);
         }
 
         /// <summary>

@@ -97,7 +97,7 @@ namespace A_SSDTOOL.Protocol
 
         public bool DoIdentifyDeviceNVMeIntelRst(int physicalDriveIndex)
         {
-            byte[] data = IntelRstNvmeAdmin(physicalDriveIndex, NvmeCommand.NVME_ADMIN_IDENTIFY, 0, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, 4096);
+            byte[] data = IntelRstNvmeAdmin(physicalDriveIndex, NvmeCommand.NVME_ADMIN_IDENTIFY, 0, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, NvmeCommand.NVME_IDENTIFY_SIZE);
             if (data == null) return false;
             NvmeCommand.ParseIdentify(data, info);
             return true;
@@ -105,7 +105,8 @@ namespace A_SSDTOOL.Protocol
 
         public bool GetSmartAttributeNVMeIntelRst(int physicalDriveIndex, string tag)
         {
-            byte[] log = IntelRstNvmeAdmin(physicalDriveIndex, NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, 0xFFFFFFFF, NvmeCommand.NVME_HEALTH_LOG_CDW10, 512);
+            byte[] log = IntelRstNvmeAdmin(physicalDriveIndex, NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, NvmeCommand.NVME_NSID_ALL,
+                NvmeCommand.NVME_HEALTH_LOG_CDW10, NvmeCommand.NVME_HEALTH_LOG_SIZE);
             if (log == null) return false;
             info.smartInfos = NvmeSmartAttributes(log, tag);
             return true;

@@ -25,10 +25,6 @@ namespace A_SSDTOOL.Protocol
         private const byte SCSI_IOCTL_DATA_IN = 1;
         private const byte SCSI_IOCTL_DATA_UNSPECIFIED = 2;
 
-        private const int NVME_IDENTIFY_SIZE = 4096;
-        private const int NVME_HEALTH_LOG_SIZE = 512;
-        private const uint NVME_NSID_ALL = 0xFFFFFFFF;
-
         private const byte JMICRON_NVME_SET_PAYLOAD = 0;
         private const byte JMICRON_NVME_DMA_IN = 2;
         private const int JMICRON_NVME_PAYLOAD_SIZE = 512;
@@ -66,21 +62,21 @@ namespace A_SSDTOOL.Protocol
 
         public bool DoIdentifyDeviceNVMeRealtek(ref DiskInformation info)
         {
-            byte[] data = new byte[NVME_IDENTIFY_SIZE];
+            byte[] data = new byte[NvmeCommand.NVME_IDENTIFY_SIZE];
             return ScsiPassThrough(info.PhyDriveIndex, RealtekNvmeCdb(NvmeCommand.NVME_ADMIN_IDENTIFY, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, data.Length), data, true, COMMAND_TIMEOUT)
                 && FillNvmeIdentify(data, info);
         }
 
         public bool DoIdentifyDeviceNVMeASMedia(ref DiskInformation info)
         {
-            byte[] data = new byte[NVME_IDENTIFY_SIZE];
+            byte[] data = new byte[NvmeCommand.NVME_IDENTIFY_SIZE];
             return ScsiPassThrough(info.PhyDriveIndex, ASMediaNvmeCdb(NvmeCommand.NVME_ADMIN_IDENTIFY, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER), data, true, COMMAND_TIMEOUT)
                 && FillNvmeIdentify(data, info);
         }
 
         public bool DoIdentifyDeviceNVMeJMicron(ref DiskInformation info)
         {
-            byte[] data = new byte[NVME_IDENTIFY_SIZE];
+            byte[] data = new byte[NvmeCommand.NVME_IDENTIFY_SIZE];
             return JMicronNvmeRead(info.PhyDriveIndex, NvmeCommand.NVME_ADMIN_IDENTIFY, 0, NvmeCommand.NVME_IDENTIFY_CNS_CONTROLLER, data)
                 && FillNvmeIdentify(data, info);
         }
@@ -93,22 +89,22 @@ namespace A_SSDTOOL.Protocol
 
         public bool GetSmartAttributeNVMeRealtek(ref DiskInformation info)
         {
-            byte[] log = new byte[NVME_HEALTH_LOG_SIZE];
+            byte[] log = new byte[NvmeCommand.NVME_HEALTH_LOG_SIZE];
             return ScsiPassThrough(info.PhyDriveIndex, RealtekNvmeCdb(NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, NvmeCommand.NVME_HEALTH_LOG_CDW10, log.Length), log, true, COMMAND_TIMEOUT)
                 && FillNvmeSmart(log, info);
         }
 
         public bool GetSmartAttributeNVMeASMedia(ref DiskInformation info)
         {
-            byte[] log = new byte[NVME_HEALTH_LOG_SIZE];
+            byte[] log = new byte[NvmeCommand.NVME_HEALTH_LOG_SIZE];
             return ScsiPassThrough(info.PhyDriveIndex, ASMediaNvmeCdb(NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, NvmeCommand.NVME_HEALTH_LOG_CDW10), log, true, COMMAND_TIMEOUT)
                 && FillNvmeSmart(log, info);
         }
 
         public bool GetSmartAttributeNVMeJMicron(ref DiskInformation info)
         {
-            byte[] log = new byte[NVME_HEALTH_LOG_SIZE];
-            return JMicronNvmeRead(info.PhyDriveIndex, NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, NVME_NSID_ALL, NvmeCommand.NVME_HEALTH_LOG_CDW10, log)
+            byte[] log = new byte[NvmeCommand.NVME_HEALTH_LOG_SIZE];
+            return JMicronNvmeRead(info.PhyDriveIndex, NvmeCommand.NVME_ADMIN_GET_LOG_PAGE, NvmeCommand.NVME_NSID_ALL, NvmeCommand.NVME_HEALTH_LOG_CDW10, log)
                 && FillNvmeSmart(log, info);
         }
 
