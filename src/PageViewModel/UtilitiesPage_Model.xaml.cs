@@ -36,7 +36,7 @@ namespace A_SSDTOOL.PageViewModel
         {
             InitializeComponent();
 
-            string os_drive = Environment.GetEnvironmentVariable("HOMEDRIVE");
+            string os_drive = Environment.GetEnvironmentVariable("SystemDrive");
 
             if (diskinfo == null)
             {
@@ -54,7 +54,7 @@ namespace A_SSDTOOL.PageViewModel
                 return;
             }
 
-            // Erase is disabled when the stored tool drive string contains the HOMEDRIVE letter,
+            // Erase is disabled when the stored tool drive string contains the Windows drive letter,
             // or when the drive reports security frozen. Frozen takes precedence in the alert
             // text.
             if (os_tag.ToString().ToUpper().Contains(os_drive) || diskinfo.SecurityFrozen)

@@ -154,9 +154,9 @@ namespace A_SSDTOOL.Protocol
             {
                 String searchString = String.Format(@"select * from Win32_DiskDrive");
 
-                // Usually a letter such as "C:". It is matched as a substring of DiskName to flag
+                // The Windows drive, such as "C:". It is matched as a substring of DiskName to flag
                 // the system disk.
-                string SystemDrive = Environment.GetEnvironmentVariable("HOMEDRIVE");
+                string SystemDrive = Environment.GetEnvironmentVariable("SystemDrive");
                 using (System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(searchString))
                 {
                     foreach (System.Management.ManagementObject physicalDisk in searcher.Get())
@@ -255,9 +255,8 @@ namespace A_SSDTOOL.Protocol
                         if (deviceInfo.TotalUsedCapacityWmi > 0)
                         {
                             // Example: 120000000000 bytes used gives 120000 - 49 = 119951 MB,
-                            // shown as "119 GB". The value is unsigned, so totals under 49 MB wrap
-                            // to a very large number.
-                            UInt64 usblocks = (deviceInfo.TotalUsedCapacityWmi / 1000 / 1000) - 49;
+                            // shown as "119 GB". Totals under 49 MB show as 0 MB.
+                            UInt64 usblocks = Math.Max(deviceInfo.TotalUsedCapacityWmi / 1000 / 1000, 49) - 49;
                             if (usblocks > 1000)
                             {
                                 deviceInfo.TotalUsedCapacity = Convert.ToString(usblocks / 1000) + " GB";
@@ -270,9 +269,8 @@ namespace A_SSDTOOL.Protocol
 
                         if (deviceInfo.TotalFreeCapacityWmi > 0)
                         {
-                            // Same conversion as the used total, including the 49 MB offset and
-                            // the unsigned wrap for small values.
-                            UInt64 usblocks = (deviceInfo.TotalFreeCapacityWmi / 1000 / 1000) - 49;
+                            // Same conversion as the used total, including the 49 MB offset.
+                            UInt64 usblocks = Math.Max(deviceInfo.TotalFreeCapacityWmi / 1000 / 1000, 49) - 49;
                             if (usblocks > 1000)
                             {
                                 deviceInfo.TotalFreeCapacity = Convert.ToString(usblocks / 1000) + " GB";
@@ -481,10 +479,11 @@ namespace A_SSDTOOL.Protocol
 
         /// <summary>
         /// Queries the Storage WMI namespace for the disk. It returns "SSD", "HDD", "Unspecified"
-        /// or "" and sets busType as a side effect. Any error returns "".
+        /// or "" and sets busType as a side effect ("" when not found). Any error returns "".
         /// </summary>
         private string geStorageMediaType(int phyDriveIndex)
         {
+            busType = "";
             try
             {
                 // MSFT_PhysicalDisk lives only in this namespace, so the scope must be set before
@@ -1780,20 +1779,20 @@ namespace A_SSDTOOL.Protocol
                         {
                             // ATA IDENTIFY data is byte-swapped per 16-bit word. Byte offsets 20,
                             // 46 and 54 are words 10, 23 and 27 (serial, firmware, model), and
-                            // byteArrayToString turns the words back into text. The BlockCopy
-                            // count is in bytes.
+                            // byteArrayToString turns the words back into text. The arrays hold
+                            // the field's words (10, 4 and 20); the BlockCopy count is in bytes.
                             var dataArrary = di.IdentifyDevice.B.Bin;
 
-                            ushort[] ui16sArray = new ushort[24];
-                            Buffer.BlockCopy(dataArrary, 20, ui16sArray, 0, ui16sArray.Length);
+                            ushort[] ui16sArray = new ushort[10];
+                            Buffer.BlockCopy(dataArrary, 20, ui16sArray, 0, ui16sArray.Length * 2);
                             di.serialNumber = ReFormat.byteArrayToString(ui16sArray);
 
-                            ushort[] ui16bArray = new ushort[8];
-                            Buffer.BlockCopy(dataArrary, 46, ui16bArray, 0, ui16bArray.Length);
+                            ushort[] ui16bArray = new ushort[4];
+                            Buffer.BlockCopy(dataArrary, 46, ui16bArray, 0, ui16bArray.Length * 2);
                             di.firmwareRevision = ReFormat.byteArrayToString(ui16bArray);
 
-                            ushort[] ui16mArray = new ushort[40];
-                            Buffer.BlockCopy(dataArrary, 54, ui16mArray, 0, ui16mArray.Length);
+                            ushort[] ui16mArray = new ushort[20];
+                            Buffer.BlockCopy(dataArrary, 54, ui16mArray, 0, ui16mArray.Length * 2);
                             di.modelName = ReFormat.byteArrayToString(ui16mArray);
                         }
                         CheckModelMappingAndIsCysaria(di);

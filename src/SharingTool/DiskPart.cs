@@ -13,7 +13,7 @@ namespace A_SSDTOOL.SharingTool
         /// </summary>
         public static string Get_SystemDeviceID(int selectIndex)
         {
-            ManualResetEvent mutex = new ManualResetEvent(false);
+            using ManualResetEvent mutex = new ManualResetEvent(false);
 
             string deviceID = "";
             int iWaitTime = 2;
@@ -65,9 +65,12 @@ namespace A_SSDTOOL.SharingTool
                         string[] targetArray = output_str.Split(new char[2] { '\r', '\n' });
                         string id_str = null;
 
-                        // The ID is taken from the last output line that contains a colon. If no
-                        // line has one, id_str stays null and the catch returns an empty string.
-                        for (int i = targetArray.Count() - 1; i >= 0; i--)
+                        // The ID is taken from the last output line that contains a colon, after
+                        // the banner (which ends at the first DISKPART> prompt and names the
+                        // computer). If no line has one, id_str stays null and the catch returns
+                        // an empty string.
+                        int bannerEnd = Array.FindIndex(targetArray, (line) => line.StartsWith("DISKPART>"));
+                        for (int i = targetArray.Count() - 1; i > bannerEnd; i--)
                         {
                             string temp_str = targetArray[i];
                             if (temp_str.Contains(":")) { id_str = temp_str; break; }

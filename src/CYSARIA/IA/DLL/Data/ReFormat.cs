@@ -296,7 +296,7 @@ namespace CYSARIA.IA.DLL.Data
         public static string byteArrayToString(char[] data)
         {
             byte[] temp = new byte[data.Length];
-            Buffer.BlockCopy(data, 0, temp, 0, data.Length);
+            Encoding.ASCII.GetBytes(data, 0, data.Length, temp, 0);
 
             return Encoding.ASCII.GetString(temp).Trim();
         }
@@ -517,7 +517,8 @@ namespace CYSARIA.IA.DLL.Data
             System.DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
             TimeSpan toNow = dt.Subtract(startTime);
             long timeStamp = toNow.Ticks;
-            timeStamp = long.Parse(timeStamp.ToString().Substring(0, timeStamp.ToString().Length - 6));
+            // A tick is 100 ns, so dropping seven digits leaves whole seconds.
+            timeStamp = long.Parse(timeStamp.ToString().Substring(0, timeStamp.ToString().Length - 7));
             return timeStamp;
         }
 
