@@ -233,8 +233,8 @@ namespace A_SSDTOOL.DB
         {
             // Each statement runs in its own transaction. On failure it is rolled back and the
             // exception is rethrown to the caller.
-            SQLiteTransaction Trans = dbConnection.BeginTransaction();
-            SQLiteCommand cmdManipulate = new SQLiteCommand(aCommand, dbConnection) { Transaction = Trans };
+            using SQLiteTransaction Trans = dbConnection.BeginTransaction();
+            using SQLiteCommand cmdManipulate = new SQLiteCommand(aCommand, dbConnection) { Transaction = Trans };
             if (parameters != null && parameters.Length > 0) { cmdManipulate.Parameters.AddRange(parameters); }
             try
             {
@@ -250,7 +250,7 @@ namespace A_SSDTOOL.DB
 
         private DataTable ExecuteCommand_Read(String aCommand, SQLiteConnection dbConnection)
         {
-            SQLiteDataAdapter SDA = new SQLiteDataAdapter(aCommand, dbConnection);
+            using SQLiteDataAdapter SDA = new SQLiteDataAdapter(aCommand, dbConnection);
             DataTable DT = new DataTable();
             DataSet DS = new DataSet();
 

@@ -42,6 +42,7 @@ namespace A_SSDTOOL.Monitor
         private List<DiskInformation> diskInfos;
         private object objdiskInfos;
         private Timer thread;
+        private readonly object checkLock = new object();
 
         private static object _obj = new object();
         private static DiskMonitor instance = null;
@@ -56,11 +57,12 @@ namespace A_SSDTOOL.Monitor
         private DiskMonitor()
         {
             Db = IA_DB.ShareInstance_DB_API;
-            TimerCallback timerCallback = new TimerCallback(CheckAlert);
+            // System.Threading.Timer runs callbacks on pool threads and does not wait for an
+            // earlier callback to finish, so the lock makes a late tick wait for the check before
+            // it: the lists are rebuilt by each check.
+            TimerCallback timerCallback = new TimerCallback((state) => { lock (checkLock) { CheckAlert(state); } });
 
             // The first check runs 5 s after creation, then every 600000 ms (10 minutes).
-            // System.Threading.Timer runs callbacks on pool threads and does not wait for an
-            // earlier callback to finish.
             thread = new Timer(timerCallback, null, 5000, 600000);
         }
 
@@ -188,7 +190,7 @@ namespace A_SSDTOOL.Monitor
                 // nothing is written to the monthly log.
                 if (data != null && data.SMTP_Client.Length > 0 && data.SMTP_Client_Port >= 0 && data.SMTP_Account.Length > 0 && data.SMTP_Password.Length > 0 && inbox_emailAddress.Length > 0)
                 {
-                    MailMessage msg = new MailMessage();
+                    using MailMessage msg = new MailMessage();
                     msg.From = new MailAddress(data.Sender_Mail, "A+ SSDTOOL");
                     msg.To.Add(inbox_emailAddress);
                     msg.Priority = MailPriority.Normal;
@@ -196,13 +198,12 @@ namespace A_SSDTOOL.Monitor
                     msg.Body = report;
                     msg.IsBodyHtml = false;
 
-                    SmtpClient client = new SmtpClient(data.SMTP_Client, data.SMTP_Client_Port);
+                    using SmtpClient client = new SmtpClient(data.SMTP_Client, data.SMTP_Client_Port);
                     client.Credentials = new NetworkCredential(data.SMTP_Account, data.SMTP_Password);
                     // SmtpClient uses STARTTLS here rather than implicit TLS, so the configured
                     // port must accept STARTTLS.
                     client.EnableSsl = true;
                     client.Send(msg);
-                    msg.Dispose();
 
                     // Logged as OK only after Send returns without throwing.
                     ExportLog("OK", data.Sender_Mail, inbox_emailAddress);
