@@ -89,7 +89,7 @@ namespace A_SSDTOOL
                 {
 
                     //Make sure that the process is running from the exe file.
-                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == current.MainModule.FileName)
+                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName)
                     {
                         return process;
                     }

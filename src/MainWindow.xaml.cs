@@ -64,11 +64,11 @@ namespace A_SSDTOOL
             //列出來有Support的硬碟
             List<DiskInformation> supportList = dta.DevicesInitialize();
             diskInfos = new List<DiskInformation>();
+            // Cleared with the list, so the combo box never offers an entry that diskInfos lacks.
+            ddlDiskList.Items.Clear();
 
             if (supportList != null && supportList.Count > 0)
             {
-                ddlDiskList.Items.Clear();
-
                 foreach (DiskInformation disk in supportList)
                 {
                     // A RAID container is expanded into its member disks, each listed with model
@@ -102,8 +102,9 @@ namespace A_SSDTOOL
             }
             else
             {
-                // With no supported disk and none selected yet, the null diskInfo makes
+                // With no supported disk nothing stays selected, and the null diskInfo makes
                 // SelectPageEvent return at once.
+                diskInfo = null;
                 SelectPageEvent(null, null);
             }
         }
@@ -138,8 +139,10 @@ namespace A_SSDTOOL
         }
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Stops every disk monitor when the window closes.
+            // Stops every disk monitor when the window closes, and takes a tray icon left from an
+            // earlier hide off the tray.
             DiskMonitor.ShareDiskMonitor_API.CloseAll();
+            nIcon?.Dispose();
         }
 
         public void SmallView_Button_Click(object sender, RoutedEventArgs e)

@@ -41,6 +41,7 @@ namespace A_SSDTOOL.PageViewModel
             Total_progLabel.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Blue);
             Used_progLabel.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Blue);
             Available_progLabel.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Blue);
+            if (diskInfo == null) return;
             // Created before InitialDefaultView, which uses it for the SMART read.
             dta = new Protocol.DtaOS();
             InitialDefaultView();
@@ -147,8 +148,10 @@ namespace A_SSDTOOL.PageViewModel
             double[] yData = { UsedPer, AvailablePer
                              };
 
-            // The area and series are added under fixed names, so this must run once per chart;
-            // adding the same name again is rejected.
+            // The area and series are added under fixed names, and adding the same name again is
+            // rejected, so those of an earlier load of this page are removed first.
+            mainChart.ChartAreas.Clear();
+            mainChart.Series.Clear();
             mainChart.ChartAreas.Add("ChartArea1");
             mainChart.Series.Add("Series1");
            

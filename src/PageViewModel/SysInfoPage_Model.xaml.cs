@@ -96,7 +96,7 @@ namespace A_SSDTOOL.PageViewModel
             {
                 // Reads only the first logical processor's key; all cores normally report the same
                 // name. A missing key or value leaves CPU empty rather than "unknow".
-                RegistryKey processor_name = Registry.LocalMachine.OpenSubKey(@"Hardware\Description\System\CentralProcessor\0", RegistryKeyPermissionCheck.ReadSubTree);   //This registry entry contains entry for processor info.  
+                using RegistryKey processor_name = Registry.LocalMachine.OpenSubKey(@"Hardware\Description\System\CentralProcessor\0", RegistryKeyPermissionCheck.ReadSubTree);   //This registry entry contains entry for processor info.  
 
                 string temp = "";
                 if (processor_name != null)
@@ -191,8 +191,7 @@ namespace A_SSDTOOL.PageViewModel
 
         /// <summary>
         /// Only the last baseboard's non-null Manufacturer and Product survive the loop. On failure
-        /// only BIOS is set, so the motherboard fields keep whatever was assigned before the
-        /// exception.
+        /// the motherboard rows show "unknow".
         /// </summary>
         private void GetMotherboard_Info()
         {
@@ -228,6 +227,8 @@ namespace A_SSDTOOL.PageViewModel
             catch (Exception)
             {
                 BIOS = "unknow";
+                Motherboard_Company = "unknow";
+                Motherboard_Product = "unknow";
             }
         }
 
@@ -262,24 +263,31 @@ namespace A_SSDTOOL.PageViewModel
 
         private void GetGPU_Info()
         {
-            // Unlike the other queries this one has no try/catch, so a WMI failure or a controller
-            // with a null Description throws out of Page_Loaded.
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", @"SELECT * FROM Win32_VideoController");
-            String str = "";
-            foreach (ManagementObject queryObj in searcher.Get())
+            // A controller with no Description is skipped; a WMI failure shows "unknow".
+            try
             {
-                // Several adapters are joined as "A / B" with no separator before the first.
-                if (str.Length == 0)
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", @"SELECT * FROM Win32_VideoController");
+                String str = "";
+                foreach (ManagementObject queryObj in searcher.Get())
                 {
-                    str += queryObj["Description"].ToString();
+                    if (queryObj["Description"] == null) continue;
+                    // Several adapters are joined as "A / B" with no separator before the first.
+                    if (str.Length == 0)
+                    {
+                        str += queryObj["Description"].ToString();
+                    }
+                    else
+                    {
+                        str += string.Format(" / {0}", queryObj["Description"].ToString());
+                    }
                 }
-                else
-                {
-                    str += string.Format(" / {0}", queryObj["Description"].ToString());
-                }
+                GPU = str;
+                Console.WriteLine("GPU : " + str);
             }
-            GPU = str;
-            Console.WriteLine("GPU : " + str);
+            catch (Exception)
+            {
+                GPU = "unknow";
+            }
         }
 
         private void UpdateUI()

@@ -308,11 +308,11 @@ namespace A_SSDTOOL.PageViewModel
                     };
 
                     // Runs on the UI thread, so the dialogs and gif reset are safe here; ea.Result
-                    // is always set to an int by DoWork unless DoWork threw, in which case the
-                    // unboxing cast throws.
+                    // is an int set by DoWork, and is not read when DoWork threw (ea.Error), which
+                    // counts as a failed erase.
                     worker.RunWorkerCompleted += (o, ea) =>
                     {
-                        if ((int)ea.Result == 1)
+                        if (ea.Error == null && (int)ea.Result == 1)
                         {
                             TaskDialog.Show(new TaskDialogOptions
                             {
@@ -580,6 +580,7 @@ namespace A_SSDTOOL.PageViewModel
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                MessageBox.Show(e.Message, "Save log");
             }
         }
 
@@ -590,12 +591,13 @@ namespace A_SSDTOOL.PageViewModel
 
             try
             {
-                ManagementObjectSearcher objSearcher = new ManagementObjectSearcher("select * from Win32_OperatingSystem");
+                using ManagementObjectSearcher objSearcher = new ManagementObjectSearcher("select * from Win32_OperatingSystem");
+                using ManagementObjectCollection results = objSearcher.Get();
 
                 string caption = "";
                 string architecture = "";
 
-                foreach (ManagementObject obj in objSearcher.Get())
+                foreach (ManagementObject obj in results)
                 {
                     if (obj["Caption"] != null)
                     {
