@@ -251,10 +251,8 @@ namespace A_SSDTOOL.DB
         private DataTable ExecuteCommand_Read(String aCommand, SQLiteConnection dbConnection)
         {
             using SQLiteDataAdapter SDA = new SQLiteDataAdapter(aCommand, dbConnection);
-            DataTable DT = new DataTable();
             DataSet DS = new DataSet();
 
-            DS.Clear();
             SDA.Fill(DS);
             // Returns the first result set only. A statement that yields no result set has no
             // table 0 and throws.

@@ -165,13 +165,13 @@ namespace A_SSDTOOL.Monitor
 
             log += "----------------------------------------------------------------------------" + Environment.NewLine;
             // Celsius to Fahrenheit, e.g. 40 C becomes 104 F.
-            log += string.Format("{0, 18}  : {1} C  ({2} F)", "Temperature", current_Temperature, current_Temperature * (double)1.8 + 32) + Environment.NewLine;
+            log += string.Format("{0, 18}  : {1} C  ({2} F)", "Temperature", current_Temperature, current_Temperature * 1.8 + 32) + Environment.NewLine;
             log += string.Format("{0, 18}  : {1} %", "Life", current_Life) + Environment.NewLine;
             log += string.Format("{0, 18}  : {1} GB", "Capacity", current_Capacity.ToString("0.0")) + Environment.NewLine;
 
             log += "----------------------------------------------------------------------------" + Environment.NewLine;
-            log += string.Format("{0, 18}  : {1} C  ({2} F)", "Temperature Under", info.TemperatureUnder, info.TemperatureUnder * (double)1.8 + 32) + Environment.NewLine;
-            log += string.Format("{0, 18}  : {1} C  ({2} F)", "Temperature Above", info.TemperatureAbove, info.TemperatureAbove * (double)1.8 + 32) + Environment.NewLine;
+            log += string.Format("{0, 18}  : {1} C  ({2} F)", "Temperature Under", info.TemperatureUnder, info.TemperatureUnder * 1.8 + 32) + Environment.NewLine;
+            log += string.Format("{0, 18}  : {1} C  ({2} F)", "Temperature Above", info.TemperatureAbove, info.TemperatureAbove * 1.8 + 32) + Environment.NewLine;
             log += string.Format("{0, 18}  : {1} %", "Life Threshold", info.LifeThreshold) + Environment.NewLine;
             log += string.Format("{0, 18}  : {1} GB", "Capacity Threshold", info.CapacityThreshold) + Environment.NewLine;
 
@@ -227,7 +227,7 @@ namespace A_SSDTOOL.Monitor
         {
             string log = "";
             string rootFolder = SharingTool_API.GetRootPath() + "Log";
-            string fileName = $"{"alertmessage"}_{DateTime.Now.ToString("yyyyMM") + ".txt"}";
+            string fileName = $"alertmessage_{DateTime.Now:yyyyMM}.txt";
 
             try
             {
@@ -281,8 +281,7 @@ namespace A_SSDTOOL.Monitor
         private void GetDB_List()
         {
             AlertList.Clear();
-            List<AlertInfo> output = Db.GetAllData();
-            AlertList.AddRange(output);
+            AlertList.AddRange(Db.GetAllData());
         }
     }
 }

@@ -94,12 +94,9 @@ namespace A_SSDTOOL.PageViewModel
 
         private void UpdateUICapacity()
         {
-            double totalCapacity = this.TotalCapacity_Value;
-            double usedCapacity = this.UsedCapacity_Value;
-            double available = this.Available_Value;  
-            totalCapacity = diskInfo.DiskSizeWmi;                    
-            usedCapacity = diskInfo.TotalUsedCapacityWmi;
-            available = totalCapacity - usedCapacity; 
+            double totalCapacity = diskInfo.DiskSizeWmi;
+            double usedCapacity = diskInfo.TotalUsedCapacityWmi;
+            double available = totalCapacity - usedCapacity;
 
             // Divided by 10^9 for decimal GB, matching the "GB" labels. For example,
             // 256,060,514,304 shows as 256.1.
@@ -196,10 +193,9 @@ namespace A_SSDTOOL.PageViewModel
         /// </summary>
         private void UpdateAvailable_Bar(double value,string txt)
         {
-            var min = (double)0;
+            var min = 0d;
             var max = 100d;            
-            var percentValue = min;
-            percentValue = value;            
+            var percentValue = value;
             if (percentValue > max) percentValue = min;
             var percent = (percentValue - min) / (max - min);
             Available_progBgLabel.Width = Available_Bar.Width * percent;
@@ -212,10 +208,9 @@ namespace A_SSDTOOL.PageViewModel
 
         private void UpdateUsed_Bar(double value, string txt)
         {
-            var min = (double)0;
+            var min = 0d;
             var max = 100d;
-            var percentValue = min;
-            percentValue = value;
+            var percentValue = value;
             if (percentValue > max) percentValue = min;
             var percent = (percentValue - min) / (max - min);
             Used_progBgLabel.Width = Used_Bar.Width * percent;
@@ -227,10 +222,9 @@ namespace A_SSDTOOL.PageViewModel
 
         private void UpdateTotal_Bar(double value, string txt)
         {
-            var min = (double)0;
+            var min = 0d;
             var max = 100d;
-            var percentValue = min;
-            percentValue = value;
+            var percentValue = value;
             if (percentValue > max) percentValue = min;
             var percent = (percentValue - min) / (max - min);
             Total_progBgLabel.Width = Total_Bar.Width * percent;
@@ -284,7 +278,6 @@ namespace A_SSDTOOL.PageViewModel
 
         private void UpdateUI_Life()
         {
-            uint Health_Value = this.Health_Value;
             string apppath = System.AppDomain.CurrentDomain.BaseDirectory;
             // Above 20 lights blue, 6 to 20 lights yellow, and 5 or less lights red. Red includes
             // the default 0 left when no attribute matched.
@@ -378,10 +371,9 @@ namespace A_SSDTOOL.PageViewModel
 
         private void UpdateLife_Bar(double value, string txt)
         {
-            var min = (double)0;
+            var min = 0d;
             var max = 100d;
-            var percentValue = min;
-            percentValue = value;
+            var percentValue = value;
             if (percentValue > max) percentValue = min;
             var percent = (percentValue - min) / (max - min);
             // At 100% the fill is 4 units narrower than the bar's Width.

@@ -41,7 +41,6 @@ namespace A_SSDTOOL.PageViewModel
 
         private void UpdateUI()
         {
-            var gView = this.SMART_Info_ListView.View as GridView;
             // Cleared before refilling, so a toggle replaces the rows instead of appending.
             SMART_Info_ListView.Items.Clear();
 

@@ -53,7 +53,7 @@ namespace A_SSDTOOL.PageViewModel
 
         /// <summary>
         /// Multiple Win32_OperatingSystem instances would leave the last non-null caption and
-        /// architecture; the CSDVersion read is not used.
+        /// architecture.
         /// </summary>
         private void GetOperatingSystemInfo()
         {
@@ -75,7 +75,6 @@ namespace A_SSDTOOL.PageViewModel
                     {
                         architecture = obj["OSArchitecture"].ToString();
                     }
-                    String servicepack = (String)obj["CSDVersion"];
                 }
 
                 String ver = string.Format("{0} {1}", caption, architecture);
@@ -140,8 +139,7 @@ namespace A_SSDTOOL.PageViewModel
 
                 // Example: 17054437376 bytes / 1073741824 = 15.88, shown as "15.9 GB usable".
                 double gb_RAM = ulong.Parse(temp);
-                // 1024^3 fits in UInt32, so the cast keeps the divisor exact.
-                gb_RAM = gb_RAM / (UInt32)Math.Pow(1024, 3);
+                gb_RAM = gb_RAM / Math.Pow(1024, 3);
 
                 RAM += " (" + string.Format("{0} GB", gb_RAM.ToString("#0.0")) + " usable)";
                 Console.WriteLine("TotalPhysicalMemory = {0}", RAM);
@@ -179,7 +177,7 @@ namespace A_SSDTOOL.PageViewModel
                     return;
                 }
 
-                total_RAM_Capacity = total_RAM_Capacity / (UInt32)Math.Pow(1024, 3);
+                total_RAM_Capacity = total_RAM_Capacity / Math.Pow(1024, 3);
                 RAM = string.Format("{0} GB", total_RAM_Capacity.ToString("#0.0"));
                 Console.WriteLine("TotalPhysicalMemory = {0}", RAM);
             }
@@ -216,7 +214,6 @@ namespace A_SSDTOOL.PageViewModel
                         product = obj["Product"].ToString();
                         Motherboard_Product = product;
                     }
-                    String SerialNumber = (String)obj["SerialNumber"];
                 }
 
                 String ver = string.Format("{0} {1}", manufacturer, product);

@@ -233,11 +233,7 @@ namespace A_SSDTOOL.PageViewModel
             {
 
 
-                bool supported = diskInfo.SecuritySupported;
-                bool enabled = diskInfo.SecurityEnabled;
-                bool locked = diskInfo.SecurityLocked;
                 bool frozen = diskInfo.SecurityFrozen;
-                bool encErase = diskInfo.SecurityEnhanceErase;
 
                 if (!frozen)
                 {
@@ -273,8 +269,7 @@ namespace A_SSDTOOL.PageViewModel
                         // can be used as evidence the erase took effect.
                         original_deviceID = DiskPart.Get_SystemDeviceID(current_selectIndex);
 
-                        int val = 0;
-                        val = dta.secureErase(diskInfo);
+                        int val = dta.secureErase(diskInfo);
 
                         // Keeps the worker alive at least 3 seconds after start, polling every 500
                         // ms, before checking the device id again. The Seconds component is used,
@@ -426,7 +421,6 @@ namespace A_SSDTOOL.PageViewModel
             string temperature_str = "";
             uint health = 0;
             string health_str = "";
-            List<List<Object>> smartData = new List<List<Object>>();
             string smartColumns = "";
             String featureSupport = "";
             string LogiclogDisk = "";
@@ -607,7 +601,6 @@ namespace A_SSDTOOL.PageViewModel
                     {
                         architecture = obj["OSArchitecture"].ToString();
                     }
-                    String servicepack = (String)obj["CSDVersion"];
                 }
 
                 String ver = string.Format("{0} {1}", caption, architecture);

@@ -499,15 +499,6 @@ namespace A_SSDTOOL.Protocol
                 string mediaType = "";
                 foreach (var disk in storageDisks)
                 {
-                    if (disk["DeviceID"] != null)
-                    {
-                        var deviceID = disk["DeviceID"].ToString();
-                    }
-                    if (disk["Model"] != null)
-                    {
-                        var model = disk["Model"].ToString();
-                    }
-
                     if (disk["BusType"] != null)
                     {
                         ushort busCode;
@@ -532,19 +523,6 @@ namespace A_SSDTOOL.Protocol
                         }
                     }
 
-                    if (disk["SpindleSpeed"] != null)
-                    {
-                        uint spindleSpeed;
-                        if (uint.TryParse(disk["SpindleSpeed"].ToString(), out spindleSpeed))
-                        {
-                            // uint.MaxValue and 0 both mean no spindle speed is reported.
-                            if (spindleSpeed != 4294967295 &&
-                                  spindleSpeed != 0)
-                            {
-                                string speed = $"{spindleSpeed}RPM";
-                            }
-                        }
-                    }
                 }
                 searcher.Dispose();
                 return mediaType;

@@ -308,11 +308,9 @@ namespace CYSARIA.IA.DLL.Data
         /// <returns></returns>
         public static ushort SWAP16(ushort data) //SWAP 16BIT
         {
-            UInt16 SWAP = 0;
             // 0x1234 gives 0x3412.
-            SWAP = (UInt16)(((data & 0x00FF) << 8) |
+            return (UInt16)(((data & 0x00FF) << 8) |
                             ((data & 0xFF00) >> 8));
-            return SWAP;
         }
 
         /// <summary>
@@ -322,13 +320,11 @@ namespace CYSARIA.IA.DLL.Data
         /// <returns></returns>
         public static ulong SWAP32(ulong data) //SWAP 32BIT
         {
-            ulong SWAP = 0;
             // Only the low 32 bits are used: 0x11223344 gives 0x44332211.
-            SWAP = (data & 0xFF) << 24 |
+            return (data & 0xFF) << 24 |
                     ((data & 0xFF00) << 8) |
                     ((data & 0xFF0000) >> 8) |
-                    ((data & 0xFF000000) >> 24);                    
-            return SWAP;
+                    ((data & 0xFF000000) >> 24);
         }
 
         public static byte bitConvertFromByte(byte src)
@@ -457,9 +453,7 @@ namespace CYSARIA.IA.DLL.Data
             // 0x0100 sets only index 8.
             Byte[] byteb = BitConverter.GetBytes(intValue);
             Array.Reverse(byteb);
-            var byteLow = byteb;
-            BitArray ba = new BitArray(catchByteData(byteLow, 0, byteLow.Length, true));
-            return ba;
+            return new BitArray(catchByteData(byteb, 0, byteb.Length, true));
         }
 
         /// <summary>
