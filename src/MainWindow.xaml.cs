@@ -252,7 +252,7 @@ namespace A_SSDTOOL
             if (diskInfo == null)
                 return;
             //只切換不有效的Info
-            if (!dta.CheckDeviceIsInvalid(diskInfo.PhyDriveIndex))
+            if (!dta.CheckDeviceIsValid(diskInfo.PhyDriveIndex))
             {
                 // A false check result for the drive index leaves the current page in place and
                 // asks for a refresh.

@@ -41,7 +41,7 @@ namespace A_SSDTOOL.Monitor
         private List<SSD_DiskInfo> DiskList = new List<SSD_DiskInfo>();
         private List<DiskInformation> diskInfos;
         private object objdiskInfos;
-        private Timer thread;
+        private Timer timer;
         private readonly object checkLock = new object();
 
         private static object _obj = new object();
@@ -63,7 +63,7 @@ namespace A_SSDTOOL.Monitor
             TimerCallback timerCallback = new TimerCallback((state) => { lock (checkLock) { CheckAlert(state); } });
 
             // The first check runs 5 s after creation, then every 600000 ms (10 minutes).
-            thread = new Timer(timerCallback, null, 5000, 600000);
+            timer = new Timer(timerCallback, null, 5000, 600000);
         }
 
         /// <summary>
@@ -72,10 +72,10 @@ namespace A_SSDTOOL.Monitor
         /// </summary>
         public void CloseAll()
         {
-            if (thread != null)
+            if (timer != null)
             {
-                thread.Dispose();
-                thread = null;
+                timer.Dispose();
+                timer = null;
             }
         }
 
@@ -177,10 +177,10 @@ namespace A_SSDTOOL.Monitor
 
             log += "----------------------------------------------------------------------------" + Environment.NewLine;
 
-            Send_Email_GmailServer(log, info.Email);
+            Send_Email(log, info.Email);
         }
 
-        private void Send_Email_GmailServer(string report, string inbox_emailAddress)
+        private void Send_Email(string report, string inbox_emailAddress)
         {
             SMTP_Info data = IA_DB.ShareInstance_DB_API.GetSMTP_Info();
 
@@ -213,7 +213,7 @@ namespace A_SSDTOOL.Monitor
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Send_Email_GmailServer Error: " + ex.ToString());
+                Console.WriteLine("Send_Email Error: " + ex.ToString());
                 ExportLog("Fail", data.Sender_Mail, inbox_emailAddress);
             }
         }

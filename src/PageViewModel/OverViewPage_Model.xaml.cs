@@ -105,7 +105,7 @@ namespace A_SSDTOOL.PageViewModel
             Available_Value = available / 1000 / 1000 / 1000;
 
             // 設定圓餅圖形資料
-            SettingCapacity_Char(totalCapacity, usedCapacity, available);
+            SettingCapacity_Chart(totalCapacity, usedCapacity, available);
 
             // Bars take percentages of the total. For example, 100.0 GB used of 256.1 GB gives
             // about 39.0.
@@ -118,7 +118,7 @@ namespace A_SSDTOOL.PageViewModel
         /// Slices are ordered used, then available. The colors below are set by point index, so
         /// this order must stay the same.
         /// </summary>
-        private void SettingCapacity_Char(double totalCapacity, double usedCapacity, double available)
+        private void SettingCapacity_Chart(double totalCapacity, double usedCapacity, double available)
         {
             double UsedPer = 0;
             double AvailablePer = 0;

@@ -53,14 +53,14 @@ namespace A_SSDTOOL.PageViewModel
                 String currentValue = item.CurrentValue.ToString();
                 String worstValue = item.WorstValue.ToString();
                 String thresholdValue = item.ThresHold.ToString();
-                String rowValue = item.StringValue;
+                String rawValue = item.StringValue;
 
                 if (!_hexMode)
                 {
                     // DEC parses StringValue as hex into Int64, so "00000000001A" shows 26. More
                     // than 16 digits overflows, and 16 digits with the top bit set show as
                     // negative.
-                    rowValue = Convert.ToInt64(item.StringValue, 16).ToString();
+                    rawValue = Convert.ToInt64(item.StringValue, 16).ToString();
                 }
 
                 SMART_Info_ListView.Items.Add(new MyItem()
@@ -70,7 +70,7 @@ namespace A_SSDTOOL.PageViewModel
                     CurrentValue = currentValue,
                     WorstValue = worstValue,
                     ThresholdValue = thresholdValue,
-                    RawValues = rowValue
+                    RawValues = rawValue
                 });
             }
         }

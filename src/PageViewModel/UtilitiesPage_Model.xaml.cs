@@ -48,8 +48,8 @@ namespace A_SSDTOOL.PageViewModel
             deviceType = diskinfo.deviceType;
 
             AlertMsg.Text = "";
-            object os_tag = Application.Current.Properties["SSDTOOL_DRIVE"];
-            if (os_tag == null)
+            object selectedDrive = Application.Current.Properties["SSDTOOL_DRIVE"];
+            if (selectedDrive == null)
             {
                 return;
             }
@@ -57,7 +57,7 @@ namespace A_SSDTOOL.PageViewModel
             // Erase is disabled when the stored tool drive string contains the Windows drive letter,
             // or when the drive reports security frozen. Frozen takes precedence in the alert
             // text.
-            if (os_tag.ToString().ToUpper().Contains(os_drive) || diskinfo.SecurityFrozen)
+            if (selectedDrive.ToString().ToUpper().Contains(os_drive) || diskinfo.SecurityFrozen)
             {
                 ImageBrush secureErase_brush = new ImageBrush();
                 secureErase_brush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(
@@ -423,7 +423,7 @@ namespace A_SSDTOOL.PageViewModel
             string health_str = "";
             string smartColumns = "";
             String featureSupport = "";
-            string LogiclogDisk = "";
+            string driveLetters = "";
 
             modelName = diskInfo.modelName;
             firmwareRev = diskInfo.firmwareRevision;
@@ -442,7 +442,7 @@ namespace A_SSDTOOL.PageViewModel
             var valTempC= diskInfo.TemperatureC;
             health = diskInfo.Health;
             featureSupport = DtaOS.GetFeatureSupport(diskInfo);           
-            LogiclogDisk = GetDriveLetters(diskInfo);
+            driveLetters = GetDriveLetters(diskInfo);
 
             // Overwrites the WMI size read above, so the report shows TotalDiskSize.
             diskSize = diskInfo.TotalDiskSize;
@@ -526,7 +526,7 @@ namespace A_SSDTOOL.PageViewModel
             _logStr += string.Format("{0, 18}  : {1}", "Temperature", temperature_str) + Environment.NewLine;
             _logStr += string.Format("{0, 18}  : {1}", "Health", health_str) + Environment.NewLine;
             _logStr += GetFeatureSupportLogString(featureSupport);
-            _logStr += string.Format("{0, 18}  : {1}", "Drive Letter", LogiclogDisk) + Environment.NewLine;
+            _logStr += string.Format("{0, 18}  : {1}", "Drive Letter", driveLetters) + Environment.NewLine;
             _logStr += "-- S.M.A.R.T ---------------------------------------------------------------" + Environment.NewLine;
             _logStr += smartColumns;
             _logStr += "----------------------------------------------------------------------------" + Environment.NewLine;
@@ -548,14 +548,14 @@ namespace A_SSDTOOL.PageViewModel
             string _log = "{0}_{1}";
             // Example: "ABC123_2024-01-05 14-30-00", using hyphens because ':' is not allowed in
             // file names.
-            string currentDate = string.Format(_log, logFileName.Trim(), DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss"));
+            string defaultFileName = string.Format(_log, logFileName.Trim(), DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss"));
 
             try
             {
                 SharingTool_API.CreateFolder(logFolder);             
 
                  Microsoft.Win32.SaveFileDialog logfile = new Microsoft.Win32.SaveFileDialog();
-                 logfile.FileName = currentDate;
+                 logfile.FileName = defaultFileName;
                  logfile.DefaultExt = ".txt"; // Default file extension
                  logfile.Filter = "Text documents (.txt)|*.txt"; // Filter files by extension
                  logfile.InitialDirectory = logFolder;
@@ -623,20 +623,20 @@ namespace A_SSDTOOL.PageViewModel
         private string GetFeatureSupportLogString(string disk_FeaturesSupport)
         {
             string local_content = "";
-            string[] get_macths = disk_FeaturesSupport.Trim().Split(',');
-            bool display_src = false;
-            for (int _i = 0; _i < get_macths.Length; _i++)
+            string[] features = disk_FeaturesSupport.Trim().Split(',');
+            bool labelShown = false;
+            for (int _i = 0; _i < features.Length; _i++)
             {
-                if (!string.IsNullOrEmpty(get_macths[_i]))
+                if (!string.IsNullOrEmpty(features[_i]))
                 {
-                    if (!display_src)
+                    if (!labelShown)
                     {
-                        local_content += string.Format("{0, 18}  : {1}", "Features Support", get_macths[_i]) + Environment.NewLine;
-                        display_src = true;
+                        local_content += string.Format("{0, 18}  : {1}", "Features Support", features[_i]) + Environment.NewLine;
+                        labelShown = true;
                     }
                     else
                     {
-                        local_content += string.Format("{0, 18}    {1}", "", get_macths[_i].Trim()) + Environment.NewLine;
+                        local_content += string.Format("{0, 18}    {1}", "", features[_i].Trim()) + Environment.NewLine;
                     }
                 }
             }

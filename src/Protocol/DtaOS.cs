@@ -17,7 +17,7 @@ namespace A_SSDTOOL.Protocol
     public class DtaOS
     {
         /// <summary>
-        /// Set as a side effect of geStorageMediaType and copied into deviceInfo.BusType right
+        /// Set as a side effect of getStorageMediaType and copied into deviceInfo.BusType right
         /// after. It keeps the previous disk's value when a disk has no usable BusType.
         /// </summary>
         private string busType = "";
@@ -106,7 +106,7 @@ namespace A_SSDTOOL.Protocol
         /// </summary>
         /// <param name="phyDriveIndex"></param>
         /// <returns></returns>
-        public bool CheckDeviceIsInvalid(int phyDriveIndex)
+        public bool CheckDeviceIsValid(int phyDriveIndex)
         {
             bool returnValue = false;
             try
@@ -194,14 +194,14 @@ namespace A_SSDTOOL.Protocol
                             // Decimal units: 512110190592 bytes / 1000 / 1000 = 512110 MB. That is
                             // above 1000, so the text is 512110 / 1000 = "512 GB". Integer
                             // division drops the remainder.
-                            UInt64 usblocks = Convert.ToUInt64(deviceInfo.TotalDiskSize) / 1000 / 1000;
-                            if (usblocks > 1000)
+                            UInt64 sizeMB = Convert.ToUInt64(deviceInfo.TotalDiskSize) / 1000 / 1000;
+                            if (sizeMB > 1000)
                             {
-                                deviceInfo.TotalDiskSize = Convert.ToString(usblocks / 1000) + " GB";
+                                deviceInfo.TotalDiskSize = Convert.ToString(sizeMB / 1000) + " GB";
                             }
                             else
                             {
-                                deviceInfo.TotalDiskSize = Convert.ToString(usblocks) + " MB";
+                                deviceInfo.TotalDiskSize = Convert.ToString(sizeMB) + " MB";
                             }
                         }
 
@@ -218,7 +218,7 @@ namespace A_SSDTOOL.Protocol
                         deviceInfo.MediaType = MediaTypeWmi;
                         // Must run before the next line, because this call is what sets the
                         // busType field.
-                        deviceInfo.StorageType = geStorageMediaType(deviceInfo.PhyDriveIndex);
+                        deviceInfo.StorageType = getStorageMediaType(deviceInfo.PhyDriveIndex);
                         deviceInfo.BusType = busType;
                         deviceInfo.InterfaceTypeWmi = InterfaceTypeWmi;
                         // Partition sizes are summed below into the used and free totals.
@@ -256,28 +256,28 @@ namespace A_SSDTOOL.Protocol
                         {
                             // Example: 120000000000 bytes used gives 120000 - 49 = 119951 MB,
                             // shown as "119 GB". Totals under 49 MB show as 0 MB.
-                            UInt64 usblocks = Math.Max(deviceInfo.TotalUsedCapacityWmi / 1000 / 1000, 49) - 49;
-                            if (usblocks > 1000)
+                            UInt64 sizeMB = Math.Max(deviceInfo.TotalUsedCapacityWmi / 1000 / 1000, 49) - 49;
+                            if (sizeMB > 1000)
                             {
-                                deviceInfo.TotalUsedCapacity = Convert.ToString(usblocks / 1000) + " GB";
+                                deviceInfo.TotalUsedCapacity = Convert.ToString(sizeMB / 1000) + " GB";
                             }
                             else
                             {
-                                deviceInfo.TotalUsedCapacity = Convert.ToString(usblocks) + " MB";
+                                deviceInfo.TotalUsedCapacity = Convert.ToString(sizeMB) + " MB";
                             }
                         }
 
                         if (deviceInfo.TotalFreeCapacityWmi > 0)
                         {
                             // Same conversion as the used total, including the 49 MB offset.
-                            UInt64 usblocks = Math.Max(deviceInfo.TotalFreeCapacityWmi / 1000 / 1000, 49) - 49;
-                            if (usblocks > 1000)
+                            UInt64 sizeMB = Math.Max(deviceInfo.TotalFreeCapacityWmi / 1000 / 1000, 49) - 49;
+                            if (sizeMB > 1000)
                             {
-                                deviceInfo.TotalFreeCapacity = Convert.ToString(usblocks / 1000) + " GB";
+                                deviceInfo.TotalFreeCapacity = Convert.ToString(sizeMB / 1000) + " GB";
                             }
                             else
                             {
-                                deviceInfo.TotalFreeCapacity = Convert.ToString(usblocks) + " MB";
+                                deviceInfo.TotalFreeCapacity = Convert.ToString(sizeMB) + " MB";
                             }
                         }
 
@@ -363,8 +363,8 @@ namespace A_SSDTOOL.Protocol
         /// <returns></returns>
         private List<PartitionInformation> GetLogicalDrive(int phyDriveIndex)
         {
-            string driveLetter;
-            string deviceId;
+            string partitionPath;
+            string logicalDiskPath;
 
             List<PartitionInformation> partitions = new List<PartitionInformation>();
 
@@ -376,40 +376,39 @@ namespace A_SSDTOOL.Protocol
                 {
                     foreach (ManagementObject queryObj in disks.Get())
                     {
-                        driveLetter = queryObj["Antecedent"].ToString();
-                        deviceId = queryObj["Dependent"].ToString();
+                        partitionPath = queryObj["Antecedent"].ToString();
+                        logicalDiskPath = queryObj["Dependent"].ToString();
 
                         // The trailing comma keeps "Disk #1," from matching "Disk #10,".
-                        if (driveLetter.IndexOf("Disk #" + phyDriveIndex.ToString() + ",") > 0)
+                        if (partitionPath.IndexOf("Disk #" + phyDriveIndex.ToString() + ",") > 0)
                         {
                             // Antecedent is the partition (block size, offsets) and Dependent is
-                            // the logical disk (letter, file system, free space), despite the
-                            // variable names.
-                            ManagementObject drive = new ManagementObject(driveLetter);
-                            ManagementObject partition = new ManagementObject(deviceId);
+                            // the logical disk (letter, file system, free space).
+                            ManagementObject partition = new ManagementObject(partitionPath);
+                            ManagementObject logicalDisk = new ManagementObject(logicalDiskPath);
 
                             PartitionInformation pInfo = new PartitionInformation();
                             //Block Size
-                            pInfo.BlockSize = drive["BlockSize"] == null ? 0 : Convert.ToUInt64(drive["BlockSize"].ToString());
+                            pInfo.BlockSize = partition["BlockSize"] == null ? 0 : Convert.ToUInt64(partition["BlockSize"].ToString());
                             //Number Of Blocks
-                            pInfo.NumberOfBlocks = drive["NumberOfBlocks"] == null ? 0 : Convert.ToUInt64(drive["NumberOfBlocks"].ToString());
+                            pInfo.NumberOfBlocks = partition["NumberOfBlocks"] == null ? 0 : Convert.ToUInt64(partition["NumberOfBlocks"].ToString());
                             //Starting Offset
-                            pInfo.StartingOffset = drive["StartingOffset"] == null ? 0 : Convert.ToUInt64(drive["StartingOffset"].ToString());
+                            pInfo.StartingOffset = partition["StartingOffset"] == null ? 0 : Convert.ToUInt64(partition["StartingOffset"].ToString());
                             //Hidden Sectors
-                            pInfo.HiddenSectors = drive["HiddenSectors"] == null ? 0 : Convert.ToUInt64(drive["HiddenSectors"].ToString());
+                            pInfo.HiddenSectors = partition["HiddenSectors"] == null ? 0 : Convert.ToUInt64(partition["HiddenSectors"].ToString());
 
                             //Device Id
-                            pInfo.DriveName = partition["DeviceID"] == null ? "" : partition["DeviceID"].ToString();
+                            pInfo.DriveName = logicalDisk["DeviceID"] == null ? "" : logicalDisk["DeviceID"].ToString();
                             //File System
-                            pInfo.FileSystem = partition["FileSystem"] == null ? "" : partition["FileSystem"].ToString();
+                            pInfo.FileSystem = logicalDisk["FileSystem"] == null ? "" : logicalDisk["FileSystem"].ToString();
                             //Cluster Size
-                            pInfo.ClusterSize = partition["BlockSize"] == null ? 0 : Convert.ToUInt64(partition["BlockSize"].ToString());
+                            pInfo.ClusterSize = logicalDisk["BlockSize"] == null ? 0 : Convert.ToUInt64(logicalDisk["BlockSize"].ToString());
                             //Volume Name
-                            pInfo.VolumeName = partition["VolumeName"] == null ? "" : partition["VolumeName"].ToString();
+                            pInfo.VolumeName = logicalDisk["VolumeName"] == null ? "" : logicalDisk["VolumeName"].ToString();
                             //Total Capacity
-                            pInfo.TotalCapacity = partition["Size"] == null ? 0 : Convert.ToUInt64(partition["Size"].ToString());
+                            pInfo.TotalCapacity = logicalDisk["Size"] == null ? 0 : Convert.ToUInt64(logicalDisk["Size"].ToString());
                             //Free Capacity
-                            pInfo.FreeCapacity = partition["FreeSpace"] == null ? 0 : Convert.ToUInt64(partition["FreeSpace"].ToString());
+                            pInfo.FreeCapacity = logicalDisk["FreeSpace"] == null ? 0 : Convert.ToUInt64(logicalDisk["FreeSpace"].ToString());
 
                             partitions.Add(pInfo);
                         }
@@ -481,7 +480,7 @@ namespace A_SSDTOOL.Protocol
         /// Queries the Storage WMI namespace for the disk. It returns "SSD", "HDD", "Unspecified"
         /// or "" and sets busType as a side effect ("" when not found). Any error returns "".
         /// </summary>
-        private string geStorageMediaType(int phyDriveIndex)
+        private string getStorageMediaType(int phyDriveIndex)
         {
             busType = "";
             try
@@ -711,29 +710,29 @@ namespace A_SSDTOOL.Protocol
         {
             if (String.IsNullOrEmpty(modelName)) return "";
 
-            String tempSMARTModelName = "";
+            String strippedModelName = "";
             String returnStr = "";
 
-            tempSMARTModelName = modelName.Contains("CYSARIA_") ? modelName.Replace("CYSARIA_", "") : modelName;
-            tempSMARTModelName = tempSMARTModelName.Contains("CYSARIA ") ? tempSMARTModelName.Replace("CYSARIA ", "") : tempSMARTModelName;
+            strippedModelName = modelName.Contains("CYSARIA_") ? modelName.Replace("CYSARIA_", "") : modelName;
+            strippedModelName = strippedModelName.Contains("CYSARIA ") ? strippedModelName.Replace("CYSARIA ", "") : strippedModelName;
 
             //20180611電子名策略增加判斷I開頭為正式料號，E開頭為內銷樣品料號
             //暫時全歸於I
-            char first = char.Parse(tempSMARTModelName.Substring(0, 1).ToUpper());
+            char first = char.Parse(strippedModelName.Substring(0, 1).ToUpper());
             switch (first)
             {
                 case 'I':
-                    returnStr = tempSMARTModelName;
+                    returnStr = strippedModelName;
                     break;
                 case 'E':
-                    tempSMARTModelName = "";
+                    strippedModelName = "";
                     break;
                 default:
-                    tempSMARTModelName = "";
+                    strippedModelName = "";
                     break;
             }
 
-            if (tempSMARTModelName.Equals("")) return "";
+            if (strippedModelName.Equals("")) return "";
 
             return returnStr;
         }
@@ -751,32 +750,32 @@ namespace A_SSDTOOL.Protocol
 
             if (cysariaModel.Length >= 8)
             {
-                String num = cysariaModel.Substring(7, 1);
-                if (num == " ")
+                String sizeCode = cysariaModel.Substring(7, 1);
+                if (sizeCode == " ")
                 {
                     result = "";
                 }
-                else if (num == "1")
+                else if (sizeCode == "1")
                 {
                     result = "22110(M.2)";
                 }
-                else if (num == "3")
+                else if (sizeCode == "3")
                 {
                     result = "2230(M.2)";
                 }
-                else if (num == "4")
+                else if (sizeCode == "4")
                 {
                     result = "2242(M.2)";
                 }
-                else if (num == "6")
+                else if (sizeCode == "6")
                 {
                     result = "2260(M.2)";
                 }
-                else if (num == "8")
+                else if (sizeCode == "8")
                 {
                     result = "2280(M.2)";
                 }
-                else if (num == "A")
+                else if (sizeCode == "A")
                 {
                     // The meaning of 'A' depends on the naming scheme, which is taken from
                     // character 6.
@@ -789,12 +788,12 @@ namespace A_SSDTOOL.Protocol
                         result = "12x16 (uSSD)";
                     }
                 }
-                else if (num == "B")
+                else if (sizeCode == "B")
                 {
                     //SP76-uSSD(16x20mm)
                     result = "16x20 (uSSD)";
                 }
-                else if (num == "C")
+                else if (sizeCode == "C")
                 {
                     //030 NGSFF
                     //ISM8C 尺寸
@@ -819,11 +818,11 @@ namespace A_SSDTOOL.Protocol
             // Guards the reads at indexes 5 and 6.
             if (cysariaModel.Length <= 6) return "";
 
-            String num = cysariaModel.Substring(5, 1);
-            String ate = cysariaModel.Substring(6, 1);
-            if (ate.ToUpper().Equals("A") || ate.ToUpper().Equals("B") || ate.ToUpper().Equals("C") || ate.ToUpper().Equals("D"))
+            String controllerCode = cysariaModel.Substring(5, 1);
+            String namingCode = cysariaModel.Substring(6, 1);
+            if (namingCode.ToUpper().Equals("A") || namingCode.ToUpper().Equals("B") || namingCode.ToUpper().Equals("C") || namingCode.ToUpper().Equals("D"))
             {
-                switch (num)
+                switch (controllerCode)
                 {
                     case "1":
                         result = "SMI";
@@ -841,7 +840,7 @@ namespace A_SSDTOOL.Protocol
             }
             else
             {
-                switch (num)
+                switch (controllerCode)
                 {
                     case "1":
                         result = "MK";
@@ -888,8 +887,8 @@ namespace A_SSDTOOL.Protocol
 
             if (cysariaModel.Length >= 8)
             {
-                String six = cysariaModel.Substring(1, 2);
-                switch (six)
+                String typeCode = cysariaModel.Substring(1, 2);
+                switch (typeCode)
                 {
                     case "M3":
                         result = "NGSFF";
@@ -987,8 +986,8 @@ namespace A_SSDTOOL.Protocol
             if (cysariaModel.Length >= 8)
             {
                 //20180611電子命名策略介面定義更新
-                String fourDigit = cysariaModel.Substring(3, 2);
-                switch (fourDigit)
+                String interfaceCode = cysariaModel.Substring(3, 2);
+                switch (interfaceCode)
                 {
                     case "S2":
                         result = "SATA 2.0";
@@ -1040,8 +1039,8 @@ namespace A_SSDTOOL.Protocol
             if (String.IsNullOrEmpty(str)) return false;
             if (str.Length <= 6) return false;
 
-            String ate = str.Substring(6, 1);
-            if (ate.ToUpper().Equals("A") || ate.ToUpper().Equals("B") || ate.ToUpper().Equals("C") || ate.ToUpper().Equals("D"))
+            String namingCode = str.Substring(6, 1);
+            if (namingCode.ToUpper().Equals("A") || namingCode.ToUpper().Equals("B") || namingCode.ToUpper().Equals("C") || namingCode.ToUpper().Equals("D"))
             {
                 return true;
             }
@@ -1759,19 +1758,19 @@ namespace A_SSDTOOL.Protocol
                             // 46 and 54 are words 10, 23 and 27 (serial, firmware, model), and
                             // byteArrayToString turns the words back into text. The arrays hold
                             // the field's words (10, 4 and 20); the BlockCopy count is in bytes.
-                            var dataArrary = di.IdentifyDevice.B.Bin;
+                            var identify = di.IdentifyDevice.B.Bin;
 
-                            ushort[] ui16sArray = new ushort[10];
-                            Buffer.BlockCopy(dataArrary, 20, ui16sArray, 0, ui16sArray.Length * 2);
-                            di.serialNumber = ReFormat.byteArrayToString(ui16sArray);
+                            ushort[] serialWords = new ushort[10];
+                            Buffer.BlockCopy(identify, 20, serialWords, 0, serialWords.Length * 2);
+                            di.serialNumber = ReFormat.byteArrayToString(serialWords);
 
-                            ushort[] ui16bArray = new ushort[4];
-                            Buffer.BlockCopy(dataArrary, 46, ui16bArray, 0, ui16bArray.Length * 2);
-                            di.firmwareRevision = ReFormat.byteArrayToString(ui16bArray);
+                            ushort[] firmwareWords = new ushort[4];
+                            Buffer.BlockCopy(identify, 46, firmwareWords, 0, firmwareWords.Length * 2);
+                            di.firmwareRevision = ReFormat.byteArrayToString(firmwareWords);
 
-                            ushort[] ui16mArray = new ushort[20];
-                            Buffer.BlockCopy(dataArrary, 54, ui16mArray, 0, ui16mArray.Length * 2);
-                            di.modelName = ReFormat.byteArrayToString(ui16mArray);
+                            ushort[] modelWords = new ushort[20];
+                            Buffer.BlockCopy(identify, 54, modelWords, 0, modelWords.Length * 2);
+                            di.modelName = ReFormat.byteArrayToString(modelWords);
                         }
                         CheckModelMappingAndIsCysaria(di);
 
