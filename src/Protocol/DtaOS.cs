@@ -1,4 +1,5 @@
 using CYSARIA.IA.DLL.Data;
+using CYSARIA.IA.DLL.IO;
 using A_SSDTOOL.Properties;
 using System;
 using System.Collections;
@@ -281,7 +282,7 @@ namespace A_SSDTOOL.Protocol
                             }
                         }
 
-                        devicePath = String.Format(@"\\.\PhysicalDrive{0}", deviceInfo.PhyDriveIndex);
+                        devicePath = DeviceIO.PhysicalDrivePath(deviceInfo.PhyDriveIndex);
                         // The command layer's device type, not WMI's InterfaceType, decides the
                         // identify and SMART path and whether the disk is listed.
                         deviceInfo.deviceType = init.getDeviceType(devicePath);
